@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using CommLayer;
 using CommLayerInterface;
 using FeatureGenerics;
 using NetworkLayout;
@@ -10,6 +11,14 @@ using NetworkLayout;
 /// </summary>
 internal class CodedLightPwmFeature : CodedLightPwmFeature2
 {
+    private List<byte> _calculateConfigurationCrc = new List<byte>();
+    private List<byte> _calculateOffset10To50Crc = new List<byte>();
+    private List<byte> _calculateOffset60To100Crc = new List<byte>();
+
+    public CodedLightPwmFeature(ICommunicationManager commManager) : base(commManager)
+    {
+    }
+
     /// <summary>
     /// These are the three banks this feature touches: configuration, lower offsets and upper
     /// offsets.
@@ -23,7 +32,7 @@ internal class CodedLightPwmFeature : CodedLightPwmFeature2
     /// Each write sequence unlocks the bank, writes, and then locks it again. The bank stays
     /// unlocked for the whole loop, so all duty cycles land in one unlock window.
     /// </summary>
-    protected override void ProcessSetCodedLightPwmDutyCyclesMessage(List<DimmerState> dutyCycles, NetworkNode node)
+    protected override void QueueOffsetWrite(List<DimmerState> dutyCycles, NetworkNode node)
     {
         UnlockMemoryBank((UInt16)ConstantSource.ig(24), node);
 
@@ -31,7 +40,7 @@ internal class CodedLightPwmFeature : CodedLightPwmFeature2
         {
             byte[] dutyCycleArray = CalculateMessageArray(dutyCycle.PwmValue);
             // The bytes are added to the configuration CRC in the order they are written. The CRC
-            // stored later is only valid if ResetConfigurationCrc ran first and the same writes
+            // stored later is only valid if PrepareUpdate ran first and the same writes
             // follow in the same order.
             _calculateConfigurationCrc.AddRange(dutyCycleArray);
 
@@ -51,7 +60,7 @@ internal class CodedLightPwmFeature : CodedLightPwmFeature2
         ReadMemoryBank((UInt16)ConstantSource.ig(24), (byte)ConstantSource.ig(15), (byte)ConstantSource.ig(3), ProcessDutyCyclesMessage, node);
     }
 
-    protected override void WriteOffsetTables(List<CodedLightBuffer> offsets, NetworkNode node)
+    protected override void WriteOffsets(List<CodedLightBuffer> offsets, NetworkNode node)
     {
         // Only the last entry picks the bank, so every entry in the list must belong to the same
         // half of the dimming range. An empty list throws InvalidOperationException from Last().
@@ -93,7 +102,7 @@ internal class CodedLightPwmFeature : CodedLightPwmFeature2
         }
     }
 
-    protected override void ReadPwmOffsets(NetworkNode node, int percent)
+    protected override void ReadOffsetTable(NetworkNode node, int percent)
     {
         byte length = (byte)ConstantSource.ig(2);
         // The address is computed before the percent is checked. It is only used inside a matching
@@ -127,12 +136,12 @@ internal class CodedLightPwmFeature : CodedLightPwmFeature2
         }
     }
 
-    protected override void ReadSecondaryPwmOffsets(NetworkNode node, int percent)
+    protected override void RefreshOffsetTable(NetworkNode node, int percent)
     {
         byte length = (byte)ConstantSource.ig(2);
         byte address = (byte)(ConstantSource.ig(15) + (percent / ConstantSource.ig(4) - ConstantSource.ig(17)) * length);
 
-        // As in ReadPwmOffsets, a percent that matches no branch produces no read and no row.
+        // As in ReadOffsetTable, a percent that matches no branch produces no read and no row.
         if (percent <= ConstantSource.ig(7))
         {
             if (percent == ConstantSource.ig(8))
@@ -158,7 +167,7 @@ internal class CodedLightPwmFeature : CodedLightPwmFeature2
         }
     }
 
-    protected override void ProcessCrcBlock(UInt16 data, NetworkNode node)
+    protected override void WriteLedCurrent(ushort data, NetworkNode node)
     {
         // The value is encoded before unlocking, so the bank is unlocked only for the write
         // itself.
@@ -180,14 +189,14 @@ internal class CodedLightPwmFeature : CodedLightPwmFeature2
         ReadMemoryBank((UInt16)ConstantSource.ig(24), (byte)ConstantSource.ig(27), (byte)ConstantSource.ig(12), ProcessLedCurrentMessage, node);
     }
 
-    protected override void ProcessConfigurationCrc(UInt16 data, NetworkNode node)
+    protected override void WriteReferenceVoltage(ushort data, NetworkNode node)
     {
         byte[] dataArray = CalculateMessageArray(data);
 
         UnlockMemoryBank((UInt16)ConstantSource.ig(24), node);
 
         // Also counts toward the configuration CRC, so the same ordering rule applies as for the
-        // CRC block.
+        // LED current.
         _calculateConfigurationCrc.AddRange(dataArray);
 
         WriteMemoryBank((UInt16)ConstantSource.ig(24), (byte)ConstantSource.ig(28), dataArray, node);
@@ -204,7 +213,7 @@ internal class CodedLightPwmFeature : CodedLightPwmFeature2
         ReadMemoryBank((UInt16)ConstantSource.ig(24), (byte)ConstantSource.ig(29), (byte)ConstantSource.ig(1), ProcessConfigurationCrcMessage, node);
     }
 
-    protected override void ResetConfigurationCrc()
+    protected override void PrepareUpdate()
     {
         // A fresh list is used instead of clearing, so any array taken earlier with ToArray stays
         // unaffected.
@@ -214,7 +223,7 @@ internal class CodedLightPwmFeature : CodedLightPwmFeature2
     protected override void WriteConfigurationCrc(NetworkNode node)
     {
         // The checksum covers every byte gathered since the last reset. It must be written after
-        // all duty cycle, CRC block and configuration writes, or the stored value will not match
+        // all duty cycle, LED current and reference voltage writes, or the stored value will not match
         // the bank contents.
         byte configurationCrcCheck = Utility.Calculation.Calculate8BitPolynomialCrcWithInversedOutput(_calculateConfigurationCrc.ToArray());
 
@@ -234,15 +243,14 @@ internal class CodedLightPwmFeature : CodedLightPwmFeature2
         ReadMemoryBank((UInt16)ConstantSource.ig(25), (byte)ConstantSource.ig(30), (byte)ConstantSource.ig(1), ProcessCrc10To50Message, node);
     }
 
-    protected override void ResetOffset10To50Crc()
+    protected override void ResetUpdate()
     {
         _calculateOffset10To50Crc = new List<byte>();
     }
 
     protected override void WriteCrc10To50(NetworkNode node)
     {
-        // Covers only the offset blocks written to the lower offset bank since
-        // ResetOffset10To50Crc.
+        // Covers only the offset blocks written to the lower offset bank since ResetUpdate.
         byte configurationCrcCheck = Utility.Calculation.Calculate8BitPolynomialCrcWithInversedOutput(_calculateOffset10To50Crc.ToArray());
 
         UnlockMemoryBank((UInt16)ConstantSource.ig(25), node);
@@ -261,15 +269,14 @@ internal class CodedLightPwmFeature : CodedLightPwmFeature2
         ReadMemoryBank((UInt16)ConstantSource.ig(26), (byte)ConstantSource.ig(30), (byte)ConstantSource.ig(1), ProcessCrc60To100Message, node);
     }
 
-    protected override void ResetOffset60To100Crc()
+    protected override void CommitUpdate()
     {
         _calculateOffset60To100Crc = new List<byte>();
     }
 
     protected override void WriteCrc60To100(NetworkNode node)
     {
-        // Covers only the offset blocks written to the upper offset bank since
-        // ResetOffset60To100Crc.
+        // Covers only the offset blocks written to the upper offset bank since CommitUpdate.
         byte configurationCrcCheck = Utility.Calculation.Calculate8BitPolynomialCrcWithInversedOutput(_calculateOffset60To100Crc.ToArray());
 
         UnlockMemoryBank((UInt16)ConstantSource.ig(26), node);

@@ -127,12 +127,12 @@ internal abstract class CodedLightPwmFeature2 : FeatureScript
     }
 
     /// <summary>
-    /// Rejects the whole list if any PwmValue is above the limit from ConstantSource.GetValue(23),
+    /// Rejects the whole list if any PwmValue is above the limit from ConstantSource.ig(23),
     /// and then nothing is queued. An empty list passes the check and still queues a write.
     /// </summary>
     internal void SendDutyCycles(List<DimmerState> dutyCycles, NetworkNode node)
     {
-        if (dutyCycles.Any(dutyCycle => dutyCycle.PwmValue > ConstantSource.GetValue(23)))
+        if (dutyCycles.Any(dutyCycle => dutyCycle.PwmValue > ConstantSource.ig(23)))
         {
             throw new ArgumentException(string.Format(FeatureGenericStrings.Script_FeatureValueNotWithinRange, ResourceStrings.LookupString(6583), ResourceStrings.LookupString(6560)));
         }

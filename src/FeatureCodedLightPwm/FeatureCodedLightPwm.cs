@@ -23,7 +23,7 @@ namespace FeatureCodedLightPwm
             switch (scriptId)
             {
                 case ScriptNames.Read:      //  Currently supported script by CodedLightPwm feature
-                    return new CodedLightPwmScript(commManager);
+                    return new CodedLightPwmFeature(commManager);
                 default:
                     return null;
             }
