@@ -223,8 +223,8 @@ internal class CodedLightPwmFeature : CodedLightPwmFeature2
     protected override void WriteConfigurationCrc(NetworkNode node)
     {
         // The checksum covers every byte gathered since the last reset. It must be written after
-        // all duty cycle, LED current and reference voltage writes, or the stored value will not match
-        // the bank contents.
+        // all duty cycle, LED current and reference voltage writes, or the stored value will not
+        // match the bank contents.
         byte configurationCrcCheck = Utility.Calculation.Calculate8BitPolynomialCrcWithInversedOutput(_calculateConfigurationCrc.ToArray());
 
         UnlockMemoryBank((UInt16)ConstantSource.ig(24), node);
