@@ -306,9 +306,11 @@ internal class CodedLightPwmFeature : CodedLightPwmFeature2
     private void WriteOffsetArray(short[] data, byte address, UInt16 memoryBank, NetworkNode node)
     {
         // Every value in the block is range-checked before any byte goes into a CRC accumulator or
-        // the bank. A rejected block therefore leaves no partial data for that block.
+        // the bank. A rejected block therefore leaves no partial data for that block, and locks the
+        // bank that WriteOffsets unlocked, since the throw skips its LockMemoryBank.
         if (data.Any(value => value > ConstantSource.ig(32) || value < ConstantSource.ig(33)))
         {
+            LockMemoryBank(memoryBank, node);
             throw new ArgumentException(string.Format(FeatureGenericStrings.Script_FeatureValueNotWithinRange, ResourceStrings.LookupString(6616), ResourceStrings.LookupString(6609)));
         }
 

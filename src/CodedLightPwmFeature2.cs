@@ -161,9 +161,9 @@ internal abstract class CodedLightPwmFeature2 : FeatureScript
     /// </summary>
     internal void SendDutyCycles(List<CodedLightBuffer> offsetvalues, NetworkNode node)
     {
-        // Accepted percents are multiples of 10 that are at most 100. Zero and negative multiples
-        // of 10 also pass this check, and the whole list is rejected on the first bad entry.
-        if (offsetvalues.Any(offset => offset.Percent > PERCENT100 || offset.Percent % PERCENT10 != 0))
+        // Accepted percents are multiples of 10 from 10 to 100, and the whole list is rejected on
+        // the first bad entry.
+        if (offsetvalues.Any(offset => offset.Percent < PERCENT10 || offset.Percent > PERCENT100 || offset.Percent % PERCENT10 != 0))
         {
             throw new ArgumentException(FeatureCodedLightPwm.Strings.ResourceString26);
         }
