@@ -169,19 +169,19 @@ internal class CodedLightPwmDataHandler : FeatureDataHandlerBase, IFileDataHandl
     }
 
     /// <summary>
-    /// RunUpdateSequence is started before any value is sent. The three CRC sends come last, after
-    /// the data they cover, so moving a data write below them changes what the device has received
+    /// ResetCrcs runs before any value is sent. The three CRC sends come last, after the data they
+    /// cover, so moving a data write below them changes what the device has received
     /// when each CRC arrives.
     /// </summary>
     public override void WriteConfiguration() {
         var script = (CodedLightPwmFeature2) Script;
-        script.RunUpdateSequence();
+        script.ResetCrcs();
         ExecuteReadWriteFunction(() => script.SendDutyCycles(GetDutyCycleStates(), this.WriteNode), FeatureSet.CodedLightPwm.PwmDutyCycleValues);
         ExecuteReadWriteFunction(() => script.SendReferenceVoltage(Model.ReferenceVoltage.Value, this.WriteNode), FeatureSet.CodedLightPwm.ReferenceVoltage);
         ExecuteReadWriteFunction(() => script.SendLedCurrent(Model.CalibratedLedCurrent.Value, this.WriteNode), FeatureSet.CodedLightPwm.CalibratedLedCurrent);
         // The offsets are sent in two groups of five levels, 10 to 50 and 60 to 100. These groups
         // match the two CRC items Offset10To50Crc and Offset60To100Crc sent afterwards.
-        ExecuteReadWriteFunction(() => script.SendDutyCycles(GetOffsets10To50(), this.WriteNode), FeatureSet.CodedLightPwm.PwmOffsetsValues);
+        ExecuteReadWriteFunction(() => script.SendOffsets(GetOffsets10To50(), this.WriteNode), FeatureSet.CodedLightPwm.PwmOffsetsValues);
         ExecuteReadWriteFunction(() => script.QueueOffsetWrite(GetOffsets60To100(), this.WriteNode), FeatureSet.CodedLightPwm.PwmOffsetsValues);
         ExecuteReadWriteFunction(() => script.SendConfigurationCrc(this.WriteNode), FeatureSet.CodedLightPwm.ConfigurationCrc);
         ExecuteReadWriteFunction(() => script.SendCrc10To50(this.WriteNode), FeatureSet.CodedLightPwm.Offset10To50Crc);

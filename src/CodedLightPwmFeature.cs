@@ -32,7 +32,7 @@ internal class CodedLightPwmFeature : CodedLightPwmFeature2
     /// Each write sequence unlocks the bank, writes, and then locks it again. The bank stays
     /// unlocked for the whole loop, so all duty cycles land in one unlock window.
     /// </summary>
-    protected override void QueueOffsetWrite(List<DimmerState> dutyCycles, NetworkNode node)
+    protected override void WriteDutyCycles(List<DimmerState> dutyCycles, NetworkNode node)
     {
         UnlockMemoryBank((UInt16)ConstantSource.ig(24), node);
 
@@ -40,7 +40,7 @@ internal class CodedLightPwmFeature : CodedLightPwmFeature2
         {
             byte[] dutyCycleArray = CalculateMessageArray(dutyCycle.PwmValue);
             // The bytes are added to the configuration CRC in the order they are written. The CRC
-            // stored later is only valid if PrepareUpdate ran first and the same writes
+            // stored later is only valid if ResetConfigurationCrc ran first and the same writes
             // follow in the same order.
             _calculateConfigurationCrc.AddRange(dutyCycleArray);
 
@@ -102,7 +102,7 @@ internal class CodedLightPwmFeature : CodedLightPwmFeature2
         }
     }
 
-    protected override void ReadOffsetTable(NetworkNode node, int percent)
+    protected override void ReadOffsets10To50(NetworkNode node, int percent)
     {
         byte length = (byte)ConstantSource.ig(2);
         // The address is computed before the percent is checked. It is only used inside a matching
@@ -136,12 +136,12 @@ internal class CodedLightPwmFeature : CodedLightPwmFeature2
         }
     }
 
-    protected override void RefreshOffsetTable(NetworkNode node, int percent)
+    protected override void ReadOffsets60To100(NetworkNode node, int percent)
     {
         byte length = (byte)ConstantSource.ig(2);
         byte address = (byte)(ConstantSource.ig(15) + (percent / ConstantSource.ig(4) - ConstantSource.ig(17)) * length);
 
-        // As in ReadOffsetTable, a percent that matches no branch produces no read and no row.
+        // As in ReadOffsets10To50, a percent that matches no branch produces no read and no row.
         if (percent <= ConstantSource.ig(7))
         {
             if (percent == ConstantSource.ig(8))
@@ -213,7 +213,7 @@ internal class CodedLightPwmFeature : CodedLightPwmFeature2
         ReadMemoryBank((UInt16)ConstantSource.ig(24), (byte)ConstantSource.ig(29), (byte)ConstantSource.ig(1), ProcessConfigurationCrcMessage, node);
     }
 
-    protected override void PrepareUpdate()
+    protected override void ResetConfigurationCrc()
     {
         // A fresh list is used instead of clearing, so any array taken earlier with ToArray stays
         // unaffected.
@@ -243,14 +243,15 @@ internal class CodedLightPwmFeature : CodedLightPwmFeature2
         ReadMemoryBank((UInt16)ConstantSource.ig(25), (byte)ConstantSource.ig(30), (byte)ConstantSource.ig(1), ProcessCrc10To50Message, node);
     }
 
-    protected override void ResetUpdate()
+    protected override void ResetOffset10To50Crc()
     {
         _calculateOffset10To50Crc = new List<byte>();
     }
 
     protected override void WriteCrc10To50(NetworkNode node)
     {
-        // Covers only the offset blocks written to the lower offset bank since ResetUpdate.
+        // Covers only the offset blocks written to the lower offset bank since
+        // ResetOffset10To50Crc.
         byte configurationCrcCheck = Utility.Calculation.Calculate8BitPolynomialCrcWithInversedOutput(_calculateOffset10To50Crc.ToArray());
 
         UnlockMemoryBank((UInt16)ConstantSource.ig(25), node);
@@ -269,14 +270,15 @@ internal class CodedLightPwmFeature : CodedLightPwmFeature2
         ReadMemoryBank((UInt16)ConstantSource.ig(26), (byte)ConstantSource.ig(30), (byte)ConstantSource.ig(1), ProcessCrc60To100Message, node);
     }
 
-    protected override void CommitUpdate()
+    protected override void ResetOffset60To100Crc()
     {
         _calculateOffset60To100Crc = new List<byte>();
     }
 
     protected override void WriteCrc60To100(NetworkNode node)
     {
-        // Covers only the offset blocks written to the upper offset bank since CommitUpdate.
+        // Covers only the offset blocks written to the upper offset bank since
+        // ResetOffset60To100Crc.
         byte configurationCrcCheck = Utility.Calculation.Calculate8BitPolynomialCrcWithInversedOutput(_calculateOffset60To100Crc.ToArray());
 
         UnlockMemoryBank((UInt16)ConstantSource.ig(26), node);

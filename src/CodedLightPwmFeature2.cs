@@ -16,8 +16,8 @@ internal abstract class CodedLightPwmFeature2 : FeatureScript
 {
     /// <summary>
     /// Dimming levels run in steps of 10 from 10 to 100.
-    /// SendDutyCycles(List&lt;CodedLightBuffer&gt;) checks offsets against PERCENT10 and
-    /// PERCENT100, so changing these values changes which levels it accepts.
+    /// SendOffsets checks offsets against PERCENT10 and PERCENT100, so changing these values
+    /// changes which levels it accepts.
     /// </summary>
     private const int PERCENT10 = 10;
     private const int PERCENT20 = 20;
@@ -30,23 +30,23 @@ internal abstract class CodedLightPwmFeature2 : FeatureScript
     private const int PERCENT90 = 90;
     private const int PERCENT100 = 100;
 
-    protected abstract void QueueOffsetWrite(List<DimmerState> dutyCycles, NetworkNode node);
+    protected abstract void WriteDutyCycles(List<DimmerState> dutyCycles, NetworkNode node);
     protected abstract void ReadDutyCycles(NetworkNode node);
     protected abstract void WriteOffsets(List<CodedLightBuffer> offsets, NetworkNode node);
-    protected abstract void ReadOffsetTable(NetworkNode node, int percent);
-    protected abstract void RefreshOffsetTable(NetworkNode node, int percent);
+    protected abstract void ReadOffsets10To50(NetworkNode node, int percent);
+    protected abstract void ReadOffsets60To100(NetworkNode node, int percent);
     protected abstract void WriteLedCurrent(ushort data, NetworkNode node);
     protected abstract void ReadLedCurrent(NetworkNode node);
     protected abstract void WriteReferenceVoltage(ushort data, NetworkNode node);
     protected abstract void ReadReferenceVoltage(NetworkNode node);
     protected abstract void ReadConfigurationCrc(NetworkNode node);
-    protected abstract void PrepareUpdate();
+    protected abstract void ResetConfigurationCrc();
     protected abstract void WriteConfigurationCrc(NetworkNode node);
     protected abstract void ReadCrc10To50(NetworkNode node);
-    protected abstract void ResetUpdate();
+    protected abstract void ResetOffset10To50Crc();
     protected abstract void WriteCrc10To50(NetworkNode node);
     protected abstract void ReadCrc60To100(NetworkNode node);
-    protected abstract void CommitUpdate();
+    protected abstract void ResetOffset60To100Crc();
     protected abstract void WriteCrc60To100(NetworkNode node);
 
     /// <summary>
@@ -138,7 +138,7 @@ internal abstract class CodedLightPwmFeature2 : FeatureScript
         }
         // The lambda captures the caller's list, so changes the caller makes to it before the
         // queued action runs are included in the write.
-        QueueAction(() => QueueOffsetWrite(dutyCycles, node),
+        QueueAction(() => WriteDutyCycles(dutyCycles, node),
             Utility.FeatureSet.CodedLightPwm.PwmDutyCycleValues, CommLayerInterface.ReadWriteStatus.Write, node);
     }
 
@@ -155,11 +155,10 @@ internal abstract class CodedLightPwmFeature2 : FeatureScript
     }
 
     /// <summary>
-    /// This overload of SendDutyCycles takes offset buffers, not duty cycles, and queues
-    /// WriteOffsets under PwmOffsetsValues. It differs from QueueOffsetWrite only by validating
-    /// first.
+    /// Queues WriteOffsets under PwmOffsetsValues. It differs from QueueOffsetWrite only by
+    /// validating first.
     /// </summary>
-    internal void SendDutyCycles(List<CodedLightBuffer> offsetvalues, NetworkNode node)
+    internal void SendOffsets(List<CodedLightBuffer> offsetvalues, NetworkNode node)
     {
         // Accepted percents are multiples of 10 from 10 to 100, and the whole list is rejected on
         // the first bad entry.
@@ -172,8 +171,7 @@ internal abstract class CodedLightPwmFeature2 : FeatureScript
     }
 
     /// <summary>
-    /// Queues the same write as the validating SendDutyCycles overload, but with no percent check
-    /// at all.
+    /// Queues the same write as SendOffsets, but with no percent check at all.
     /// </summary>
     internal void QueueOffsetWrite(List<CodedLightBuffer> offsetvalues, NetworkNode node)
     {
@@ -188,21 +186,21 @@ internal abstract class CodedLightPwmFeature2 : FeatureScript
     internal void RequestOffsets10Percent(NetworkNode node)
     {
         FeatureData[Utility.FeatureSet.CodedLightPwm.PwmOffsets10Percent].Clear();
-        QueueAction(() => ReadOffsetTable(node, PERCENT10),
+        QueueAction(() => ReadOffsets10To50(node, PERCENT10),
             Utility.FeatureSet.CodedLightPwm.PwmOffsets10Percent, CommLayerInterface.ReadWriteStatus.Read, node);
     }
 
     internal void RequestOffsets20Percent(NetworkNode node)
     {
         FeatureData[Utility.FeatureSet.CodedLightPwm.PwmOffsets20Percent].Clear();
-        QueueAction(() => ReadOffsetTable(node, PERCENT20),
+        QueueAction(() => ReadOffsets10To50(node, PERCENT20),
             Utility.FeatureSet.CodedLightPwm.PwmOffsets20Percent, CommLayerInterface.ReadWriteStatus.Read, node);
     }
 
     internal void RequestOffsets30Percent(NetworkNode node)
     {
         FeatureData[Utility.FeatureSet.CodedLightPwm.PwmOffsets30Percent].Clear();
-        QueueAction(() => ReadOffsetTable(node, PERCENT30),
+        QueueAction(() => ReadOffsets10To50(node, PERCENT30),
             Utility.FeatureSet.CodedLightPwm.PwmOffsets30Percent, CommLayerInterface.ReadWriteStatus.Read, node);
     }
 
@@ -212,7 +210,7 @@ internal abstract class CodedLightPwmFeature2 : FeatureScript
 
         offsetDataTable.Clear();
 
-        QueueAction(() => ReadOffsetTable(node, PERCENT40),
+        QueueAction(() => ReadOffsets10To50(node, PERCENT40),
             Utility.FeatureSet.CodedLightPwm.PwmOffsets40Percent, CommLayerInterface.ReadWriteStatus.Read, node);
     }
 
@@ -222,7 +220,7 @@ internal abstract class CodedLightPwmFeature2 : FeatureScript
 
         offsetDataTable.Clear();
 
-        QueueAction(() => ReadOffsetTable(node, PERCENT50),
+        QueueAction(() => ReadOffsets10To50(node, PERCENT50),
             Utility.FeatureSet.CodedLightPwm.PwmOffsets50Percent, CommLayerInterface.ReadWriteStatus.Read, node);
     }
 
@@ -232,9 +230,9 @@ internal abstract class CodedLightPwmFeature2 : FeatureScript
 
         offsetDataTable.Clear();
 
-        // Levels 60 to 100 queue RefreshOffsetTable, while levels 10 to 50 queue ReadOffsetTable.
-        // This matches the split of the offset CRCs into 10–50 and 60–100.
-        QueueAction(() => RefreshOffsetTable(node, PERCENT60),
+        // Levels 60 to 100 queue ReadOffsets60To100, while levels 10 to 50 queue
+        // ReadOffsets10To50. This matches the split of the offset CRCs into 10–50 and 60–100.
+        QueueAction(() => ReadOffsets60To100(node, PERCENT60),
             Utility.FeatureSet.CodedLightPwm.PwmOffsets60Percent, CommLayerInterface.ReadWriteStatus.Read, node);
     }
 
@@ -244,28 +242,28 @@ internal abstract class CodedLightPwmFeature2 : FeatureScript
 
         offsetDataTable.Clear();
 
-        QueueAction(() => RefreshOffsetTable(node, PERCENT70),
+        QueueAction(() => ReadOffsets60To100(node, PERCENT70),
             Utility.FeatureSet.CodedLightPwm.PwmOffsets70Percent, CommLayerInterface.ReadWriteStatus.Read, node);
     }
 
     internal void RequestOffsets80Percent(NetworkNode node)
     {
         FeatureData[Utility.FeatureSet.CodedLightPwm.PwmOffsets80Percent].Clear();
-        QueueAction(() => RefreshOffsetTable(node, PERCENT80),
+        QueueAction(() => ReadOffsets60To100(node, PERCENT80),
             Utility.FeatureSet.CodedLightPwm.PwmOffsets80Percent, CommLayerInterface.ReadWriteStatus.Read, node);
     }
 
     internal void RequestOffsets90Percent(NetworkNode node)
     {
         FeatureData[Utility.FeatureSet.CodedLightPwm.PwmOffsets90Percent].Clear();
-        QueueAction(() => RefreshOffsetTable(node, PERCENT90),
+        QueueAction(() => ReadOffsets60To100(node, PERCENT90),
             Utility.FeatureSet.CodedLightPwm.PwmOffsets90Percent, CommLayerInterface.ReadWriteStatus.Read, node);
     }
 
     internal void RequestOffsets100Percent(NetworkNode node)
     {
         FeatureData[Utility.FeatureSet.CodedLightPwm.PwmOffsets100Percent].Clear();
-        QueueAction(() => RefreshOffsetTable(node, PERCENT100),
+        QueueAction(() => ReadOffsets60To100(node, PERCENT100),
             Utility.FeatureSet.CodedLightPwm.PwmOffsets100Percent, CommLayerInterface.ReadWriteStatus.Read, node);
     }
 
@@ -342,15 +340,15 @@ internal abstract class CodedLightPwmFeature2 : FeatureScript
     }
 
     /// <summary>
-    /// Runs prepare, then reset, then commit, synchronously and in this fixed order. Unlike the
-    /// other operations this goes through no QueueAction, so it is not ordered with respect to
-    /// writes still waiting in the queue.
+    /// Resets the configuration, 10–50 and 60–100 CRC accumulators, synchronously and in this
+    /// fixed order. Unlike the other operations this goes through no QueueAction, so it is not
+    /// ordered with respect to writes still waiting in the queue.
     /// </summary>
-    internal void RunUpdateSequence()
+    internal void ResetCrcs()
     {
-        PrepareUpdate();
-        ResetUpdate();
-        CommitUpdate();
+        ResetConfigurationCrc();
+        ResetOffset10To50Crc();
+        ResetOffset60To100Crc();
     }
 
     /// <summary>
