@@ -64,7 +64,7 @@ internal class CodedLightPwmFeature : CodedLightPwmFeature2
     {
         // Only the last entry picks the bank, so every entry in the list must belong to the same
         // half of the dimming range. An empty list throws InvalidOperationException from Last().
-        if (offsets.Last().Percent <= (byte)ConstantSource.ig(2))
+        if (offsets.Last().Percent <= ConstantSource.ig(2))
         {
             UnlockMemoryBank((UInt16)ConstantSource.ig(25), node);
 
@@ -252,13 +252,13 @@ internal class CodedLightPwmFeature : CodedLightPwmFeature2
     {
         // Covers only the offset blocks written to the lower offset bank since
         // ResetOffset10To50Crc.
-        byte configurationCrcCheck = Utility.Calculation.Calculate8BitPolynomialCrcWithInversedOutput(_calculateOffset10To50Crc.ToArray());
+        byte offset10To50CrcCheck = Utility.Calculation.Calculate8BitPolynomialCrcWithInversedOutput(_calculateOffset10To50Crc.ToArray());
 
         UnlockMemoryBank((UInt16)ConstantSource.ig(25), node);
 
         byte[] crc = new byte[ConstantSource.ig(1)];
 
-        crc[ConstantSource.ig(0)] = configurationCrcCheck;
+        crc[ConstantSource.ig(0)] = offset10To50CrcCheck;
 
         WriteMemoryBank((UInt16)ConstantSource.ig(25), (byte)ConstantSource.ig(30), crc, node);
 
@@ -279,13 +279,13 @@ internal class CodedLightPwmFeature : CodedLightPwmFeature2
     {
         // Covers only the offset blocks written to the upper offset bank since
         // ResetOffset60To100Crc.
-        byte configurationCrcCheck = Utility.Calculation.Calculate8BitPolynomialCrcWithInversedOutput(_calculateOffset60To100Crc.ToArray());
+        byte offset60To100CrcCheck = Utility.Calculation.Calculate8BitPolynomialCrcWithInversedOutput(_calculateOffset60To100Crc.ToArray());
 
         UnlockMemoryBank((UInt16)ConstantSource.ig(26), node);
 
         byte[] crc = new byte[ConstantSource.ig(1)];
 
-        crc[ConstantSource.ig(0)] = configurationCrcCheck;
+        crc[ConstantSource.ig(0)] = offset60To100CrcCheck;
 
         WriteMemoryBank((UInt16)ConstantSource.ig(26), (byte)ConstantSource.ig(30), crc, node);
 

@@ -206,30 +206,21 @@ internal abstract class CodedLightPwmFeature2 : FeatureScript
 
     internal void RequestOffsets40Percent(NetworkNode node)
     {
-        DataTable offsetDataTable = FeatureData[Utility.FeatureSet.CodedLightPwm.PwmOffsets40Percent];
-
-        offsetDataTable.Clear();
-
+        FeatureData[Utility.FeatureSet.CodedLightPwm.PwmOffsets40Percent].Clear();
         QueueAction(() => ReadOffsets10To50(node, PERCENT40),
             Utility.FeatureSet.CodedLightPwm.PwmOffsets40Percent, CommLayerInterface.ReadWriteStatus.Read, node);
     }
 
     internal void RequestOffsets50Percent(NetworkNode node)
     {
-        DataTable offsetDataTable = FeatureData[Utility.FeatureSet.CodedLightPwm.PwmOffsets50Percent];
-
-        offsetDataTable.Clear();
-
+        FeatureData[Utility.FeatureSet.CodedLightPwm.PwmOffsets50Percent].Clear();
         QueueAction(() => ReadOffsets10To50(node, PERCENT50),
             Utility.FeatureSet.CodedLightPwm.PwmOffsets50Percent, CommLayerInterface.ReadWriteStatus.Read, node);
     }
 
     internal void RequestOffsets60Percent(NetworkNode node)
     {
-        DataTable offsetDataTable = FeatureData[Utility.FeatureSet.CodedLightPwm.PwmOffsets60Percent];
-
-        offsetDataTable.Clear();
-
+        FeatureData[Utility.FeatureSet.CodedLightPwm.PwmOffsets60Percent].Clear();
         // Levels 60 to 100 queue ReadOffsets60To100, while levels 10 to 50 queue
         // ReadOffsets10To50. This matches the split of the offset CRCs into 10–50 and 60–100.
         QueueAction(() => ReadOffsets60To100(node, PERCENT60),
@@ -238,10 +229,7 @@ internal abstract class CodedLightPwmFeature2 : FeatureScript
 
     internal void RequestOffsets70Percent(NetworkNode node)
     {
-        DataTable offsetDataTable = FeatureData[Utility.FeatureSet.CodedLightPwm.PwmOffsets70Percent];
-
-        offsetDataTable.Clear();
-
+        FeatureData[Utility.FeatureSet.CodedLightPwm.PwmOffsets70Percent].Clear();
         QueueAction(() => ReadOffsets60To100(node, PERCENT70),
             Utility.FeatureSet.CodedLightPwm.PwmOffsets70Percent, CommLayerInterface.ReadWriteStatus.Read, node);
     }
