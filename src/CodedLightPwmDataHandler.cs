@@ -41,7 +41,7 @@ internal class CodedLightPwmDataHandler : FeatureDataHandlerBase, IFileDataHandl
             var ledCurrentItemData = data.ItemData[FeatureSet.CodedLightPwm.CalibratedLedCurrent];
             var voltageItemData = data.ItemData[FeatureSet.CodedLightPwm.ReferenceVoltage];
 
-            PwmItemData(viewModel, dutyCyclesItemData.FeatureData);
+            SetDutyCycles(viewModel, dutyCyclesItemData.FeatureData);
             // Rows[0] assumes each single-value table has at least one row. An empty table throws
             // IndexOutOfRangeException, and any rows after the first are ignored.
             viewModel.CalibratedLedCurrent.Value = (ushort) ledCurrentItemData.FeatureData.Rows[0][FeatureSet.CodedLightPwm.CalibratedLedCurrent];
@@ -198,7 +198,7 @@ internal class CodedLightPwmDataHandler : FeatureDataHandlerBase, IFileDataHandl
         if (featureName == FeatureSet.CodedLightPwm.PwmDutyCycleValues) {
             var dutyCyclesData = readData.Copy();
             dutyCyclesData.TableName = featureName;
-            PwmItemData(TempModel, dutyCyclesData);
+            SetDutyCycles(TempModel, dutyCyclesData);
             return;
         }
         if (featureName == FeatureSet.CodedLightPwm.CalibratedLedCurrent) {
@@ -279,7 +279,7 @@ internal class CodedLightPwmDataHandler : FeatureDataHandlerBase, IFileDataHandl
     /// row. ValueType values other than 10, 20, ..., 100 are skipped. A level with no row keeps its
     /// previous value, and if a level appears twice the later row wins.
     /// </summary>
-    private void PwmItemData(CodedLightPwmViewModelData viewModel, DataTable itemData) {
+    private void SetDutyCycles(CodedLightPwmViewModelData viewModel, DataTable itemData) {
         foreach (DataRow row in itemData.Rows) {
             // The unboxing casts need ValueType stored as byte and DutyValue stored as ushort, as
             // DutyCycleData writes them. Other column types throw InvalidCastException.
@@ -322,13 +322,11 @@ internal class CodedLightPwmDataHandler : FeatureDataHandlerBase, IFileDataHandl
     /// <summary>
     /// Rebuilds an offset container from table rows. The clone is emptied first, so the result
     /// holds exactly one Offset per row in table order. An empty table gives an empty container,
-    /// which OffsetItemDataData later cannot send. Model itself is never changed, because only the
+    /// which CreateOffsetBuffer later cannot send. Model itself is never changed, because only the
     /// clone is cleared and filled.
     /// </summary>
     private ContainerParameter<Offset> OffsetParameter(ContainerParameter<Offset> offsetsClone, DataTable itemData) {
-        ContainerParameter<Offset> offsets;
         offsetsClone.Parameters.Clear();
-        offsets = offsetsClone;
         foreach (DataRow row in itemData.Rows) {
             var offset = new Offset();
             // Unboxing with (short) needs the column to hold Int16 values. A table whose column
@@ -338,14 +336,14 @@ internal class CodedLightPwmDataHandler : FeatureDataHandlerBase, IFileDataHandl
             offset.MinusH.Value = (short)row[FeatureSet.CodedLightPwm.MinusHalfPwmOffset];
             offset.PlusOne.Value = (short)row[FeatureSet.CodedLightPwm.PlusOnePwmOffset];
             offset.PlusH.Value = (short)row[FeatureSet.CodedLightPwm.PlusHalfPwmOffset];
-            offsets.Parameters.Add(offset);
+            offsetsClone.Parameters.Add(offset);
         }
-        return offsets;
+        return offsetsClone;
     }
 
     /// <summary>
     /// Writes one row per level in ascending order from 10 to 100. The int literals are converted
-    /// to the byte column type when each row is added, and PwmItemData reads the same ValueType
+    /// to the byte column type when each row is added, and SetDutyCycles reads the same ValueType
     /// byte back.
     /// </summary>
     private DataTable DutyCycleData() {
@@ -393,39 +391,37 @@ internal class CodedLightPwmDataHandler : FeatureDataHandlerBase, IFileDataHandl
     /// </summary>
     private List<DimmerState> GetDutyCycleStates() {
         var returnValue = new List<DimmerState>();
-        returnValue.Add(new DimmerState((byte) 10) { PwmValue = Model.DutyCycle10Percent.Value });
-        returnValue.Add(new DimmerState((byte) 20) { PwmValue = Model.DutyCycle20Percent.Value });
-        returnValue.Add(new DimmerState((byte) 30) { PwmValue = Model.DutyCycle30Percent.Value });
-        returnValue.Add(new DimmerState((byte) 40) { PwmValue = Model.DutyCycle40Percent.Value });
-        returnValue.Add(new DimmerState((byte) 50) { PwmValue = Model.DutyCycle50Percent.Value });
-        returnValue.Add(new DimmerState((byte) 60) { PwmValue = Model.DutyCycle60Percent.Value });
-        returnValue.Add(new DimmerState((byte) 70) { PwmValue = Model.DutyCycle70Percent.Value });
-        returnValue.Add(new DimmerState((byte) 80) { PwmValue = Model.DutyCycle80Percent.Value });
-        returnValue.Add(new DimmerState((byte) 90) { PwmValue = Model.DutyCycle90Percent.Value });
-        returnValue.Add(new DimmerState((byte) 100) { PwmValue = Model.DutyCycle100Percent.Value });
+        returnValue.Add(new DimmerState(10) { PwmValue = Model.DutyCycle10Percent.Value });
+        returnValue.Add(new DimmerState(20) { PwmValue = Model.DutyCycle20Percent.Value });
+        returnValue.Add(new DimmerState(30) { PwmValue = Model.DutyCycle30Percent.Value });
+        returnValue.Add(new DimmerState(40) { PwmValue = Model.DutyCycle40Percent.Value });
+        returnValue.Add(new DimmerState(50) { PwmValue = Model.DutyCycle50Percent.Value });
+        returnValue.Add(new DimmerState(60) { PwmValue = Model.DutyCycle60Percent.Value });
+        returnValue.Add(new DimmerState(70) { PwmValue = Model.DutyCycle70Percent.Value });
+        returnValue.Add(new DimmerState(80) { PwmValue = Model.DutyCycle80Percent.Value });
+        returnValue.Add(new DimmerState(90) { PwmValue = Model.DutyCycle90Percent.Value });
+        returnValue.Add(new DimmerState(100) { PwmValue = Model.DutyCycle100Percent.Value });
         return returnValue;
     }
 
     private List<CodedLightBuffer> GetOffsets10To50() {
-        var returnValue = new List<CodedLightBuffer> {
-            OffsetItemDataData(Model.Offset10Percent, (byte) 10),
-            OffsetItemDataData(Model.Offset20Percent, (byte) 20),
-            OffsetItemDataData(Model.Offset30Percent, (byte) 30),
-            OffsetItemDataData(Model.Offset40Percent, (byte) 40),
-            OffsetItemDataData(Model.Offset50Percent, (byte) 50),
+        return new List<CodedLightBuffer> {
+            CreateOffsetBuffer(Model.Offset10Percent, 10),
+            CreateOffsetBuffer(Model.Offset20Percent, 20),
+            CreateOffsetBuffer(Model.Offset30Percent, 30),
+            CreateOffsetBuffer(Model.Offset40Percent, 40),
+            CreateOffsetBuffer(Model.Offset50Percent, 50),
         };
-        return returnValue;
     }
 
     private List<CodedLightBuffer> GetOffsets60To100() {
-        var returnValue = new List<CodedLightBuffer> {
-            OffsetItemDataData(Model.Offset60Percent, (byte) 60),
-            OffsetItemDataData(Model.Offset70Percent, (byte) 70),
-            OffsetItemDataData(Model.Offset80Percent, (byte) 80),
-            OffsetItemDataData(Model.Offset90Percent, (byte) 90),
-            OffsetItemDataData(Model.Offset100Percent, (byte) 100)
+        return new List<CodedLightBuffer> {
+            CreateOffsetBuffer(Model.Offset60Percent, 60),
+            CreateOffsetBuffer(Model.Offset70Percent, 70),
+            CreateOffsetBuffer(Model.Offset80Percent, 80),
+            CreateOffsetBuffer(Model.Offset90Percent, 90),
+            CreateOffsetBuffer(Model.Offset100Percent, 100)
         };
-        return returnValue;
     }
 
     /// <summary>
@@ -433,8 +429,7 @@ internal class CodedLightPwmDataHandler : FeatureDataHandlerBase, IFileDataHandl
     /// Offset entries: indexes 0 to 4 are read directly, so a shorter list throws
     /// ArgumentOutOfRangeException, and any entries after the fifth are not sent.
     /// </summary>
-    private CodedLightBuffer OffsetItemDataData(ContainerParameter<Offset> offsetParameter, byte percent) {
-        CodedLightBuffer returnValue;
+    private CodedLightBuffer CreateOffsetBuffer(ContainerParameter<Offset> offsetParameter, byte percent) {
         var itemData = new CodedLightBuffer(percent);
         // Each block lists the values as MinusOne, MinusH, Zero, PlusH, PlusOne. This is the same
         // column order CreateOffsetDataTable uses, so saved files and device buffers list the five
@@ -444,8 +439,7 @@ internal class CodedLightPwmDataHandler : FeatureDataHandlerBase, IFileDataHandl
         itemData.ThirdBlock = new[] {offsetParameter.Parameters[2].MinusOne.Value, offsetParameter.Parameters[2].MinusH.Value, offsetParameter.Parameters[2].Zero.Value, offsetParameter.Parameters[2].PlusH.Value, offsetParameter.Parameters[2].PlusOne.Value};
         itemData.FourthBlock = new[] {offsetParameter.Parameters[3].MinusOne.Value, offsetParameter.Parameters[3].MinusH.Value, offsetParameter.Parameters[3].Zero.Value, offsetParameter.Parameters[3].PlusH.Value, offsetParameter.Parameters[3].PlusOne.Value};
         itemData.FifthBlock = new[] {offsetParameter.Parameters[4].MinusOne.Value, offsetParameter.Parameters[4].MinusH.Value, offsetParameter.Parameters[4].Zero.Value, offsetParameter.Parameters[4].PlusH.Value, offsetParameter.Parameters[4].PlusOne.Value};
-        returnValue = itemData;
-        return returnValue;
+        return itemData;
     }
 
     /// <summary>
