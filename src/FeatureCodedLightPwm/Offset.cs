@@ -166,16 +166,16 @@ namespace FeatureCodedLightPwm
         private void AddParametersParameterChangedEventHandlers()
         {
             foreach (var parameter in _parameters.Values)
-                parameter.ParameterChanged += AddParametersParameterChangedEventHandlers;
+                parameter.ParameterChanged += OnParameterChanged;
         }
 
         private void RemoveParametersParameterChangedEventHandlers()
         {
             foreach (var parameter in _parameters.Values)
-                parameter.ParameterChanged -= AddParametersParameterChangedEventHandlers;
+                parameter.ParameterChanged -= OnParameterChanged;
         }
 
-        private void AddParametersParameterChangedEventHandlers(object sender, ParameterChangedEventArgs eventArgs)
+        private void OnParameterChanged(object sender, ParameterChangedEventArgs eventArgs)
         {
             InvokeParameterChanged(eventArgs.PropertyThatChanged);
         }
