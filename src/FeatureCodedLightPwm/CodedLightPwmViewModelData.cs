@@ -329,8 +329,6 @@ namespace FeatureCodedLightPwm
                         o.PlusOne.Value = toOne;
                         break;
 
-                    // Row 3 keeps only the minus-one side plus Zero. Both plus columns and MinusH
-                    // are cleared.
                     case 2:
                         // The cast back to short is needed because unary minus on a short yields
                         // an int. Negating short.MinValue would not fit and wraps back to the same
@@ -342,6 +340,8 @@ namespace FeatureCodedLightPwm
                         o.PlusOne.Value = toOne;
                         break;
 
+                    // Row 3 keeps only the minus-one side plus Zero. Both plus columns and MinusH
+                    // are cleared.
                     case 3:
                         o.MinusOne.Value = (short)-toOne;
                         o.MinusH.Value = 0;
